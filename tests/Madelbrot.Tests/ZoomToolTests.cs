@@ -26,7 +26,6 @@ namespace Madelbrot.Tests
             {
                 UseShellExecute = false,
                 RedirectStandardOutput = true,
-                RedirectStandardError = true,
             };
             using (Process tmux = Process.Start(info))
             {
