@@ -349,7 +349,7 @@ namespace Madelbrot
                         Console.SetCursorPosition(num, num2);
                         ColourChart(num, num2);
                         Console.Write("█");
-                        num2--;
+                        num2 = Math.Max(num2 - 1, 0);
                     }
                     else
                     {
@@ -358,7 +358,7 @@ namespace Madelbrot
                             Console.SetCursorPosition(num, num2);
                             ColourChart(num, num2);
                             Console.Write("█");
-                            num2++;
+                            num2 = Math.Min(num2 + 1, height - 1);
                         }
                         else
                         {
@@ -367,7 +367,7 @@ namespace Madelbrot
                                 Console.SetCursorPosition(num, num2);
                                 ColourChart(num, num2);
                                 Console.Write("█");
-                                num--;
+                                num = Math.Max(num - 1, 0);
                             }
                             else
                             {
@@ -376,7 +376,7 @@ namespace Madelbrot
                                     Console.SetCursorPosition(num, num2);
                                     ColourChart(num, num2);
                                     Console.Write("█");
-                                    num++;
+                                    num = Math.Min(num + 1, width - 1);
                                 }
                                 else
                                 {

@@ -50,6 +50,11 @@ namespace Madelbrot.Tests
             throw new TimeoutException(string.Join("\n", screen));
         }
 
+        private string Cursor()
+        {
+            return Tmux("display-message", "-p", "-t", "zoom", "#{cursor_x},#{cursor_y}").Trim();
+        }
+
         private void Answer(string prompt, string answer)
         {
             WaitFor(screen => screen.Any(line => line.Contains(prompt)));
@@ -76,6 +81,15 @@ namespace Madelbrot.Tests
                 // The cursor ends on row 9; the cells it left on row 10 get their own colour back.
                 string[] coloured = WaitFor(screen => Magenta.IsMatch(screen[9]), true);
                 Assert.DoesNotMatch(Magenta, coloured[10]);
+
+                // Held keys stop the cursor at the picture's edges; the terminal cursor sits just
+                // after the block it draws.
+                Tmux("send-keys", "-t", "zoom", "-l", new string('a', 25) + new string('w', 15));
+                WaitFor(screen => Cursor() == "1,0");
+                Tmux("send-keys", "-t", "zoom", "-l", new string('d', 50) + new string('s', 30));
+                WaitFor(screen => Cursor() == "44,19");
+                Tmux("send-keys", "-t", "zoom", "-l", new string('a', 22) + new string('w', 10));
+                WaitFor(screen => Cursor() == "22,9");
 
                 Tmux("send-keys", "-t", "zoom", "Space");
                 Answer("zoom multiplier", "2");
