@@ -128,7 +128,7 @@ namespace Madelbrot
                 // Each character cell is 4 pixels wide in the 4x6 font, less a 6-column margin.
                 // For example, 1920 gives 1920 / 4 - 6 = 474 columns. The input is parsed by
                 // Conversions.ToLong, which throws on text that is not a number.
-                int num = (int)(Conversions.ToLong(Console.ReadLine()) / 4L - 6L);
+                int width = (int)(Conversions.ToLong(Console.ReadLine()) / 4L - 6L);
                 Console.WriteLine("Please enter the vertial resolution of your monitor");
                 // Each cell is 6 pixels high, so 1080 gives 180 rows.
                 int height = (int)(Conversions.ToLong(Console.ReadLine()) / 6L);
@@ -162,62 +162,62 @@ namespace Madelbrot
                         Module1.yCenter = Operators.MultiplyObject(Module1.yCenter, -1);
                     }
                     Console.Clear();
-                    // num2 and num3 are the centre column and row. num4 and num5 turn a cell
-                    // offset into a plane offset, so the full width spans 2 / zoom. For example,
-                    // with zoom 1 and width 474, num4 = 237, and column 0 maps to -1 + xCenter.
-                    double num2 = unchecked((double)num / 2.0);
-                    double num3 = unchecked((double)height / 2.0);
-                    double num4 = unchecked(0.5 * zoom * (double)num);
-                    double num5 = unchecked(0.5 * zoom * (double)height);
-                    int num6 = height - 1;
-                    int i = 0;
-                    int num7;
-                    while (i <= num6)
+                    // xScale and yScale turn a cell offset from the centre into a plane offset, so
+                    // the full width spans 2 / zoom. For example, with zoom 1 and width 474,
+                    // xScale = 237, and column 0 maps to -1 + xCenter.
+                    double centreColumn = unchecked((double)width / 2.0);
+                    double centreRow = unchecked((double)height / 2.0);
+                    double xScale = unchecked(0.5 * zoom * (double)width);
+                    double yScale = unchecked(0.5 * zoom * (double)height);
+                    int lastRow = height - 1;
+                    int row = 0;
+                    int columnLimit;
+                    while (row <= lastRow)
                     {
-                        int num8 = num - 1;
-                        int num9 = 0;
-                        int num10;
+                        int lastColumn = width - 1;
+                        int column = 0;
+                        int next;
                         while (true)
                         {
-                            int num11 = num9;
-                            num7 = num8;
-                            if (num11 > num7)
+                            int columnCopy = column;
+                            columnLimit = lastColumn;
+                            if (columnCopy > columnLimit)
                             {
                                 break;
                             }
-                            double num12 = 0.0;
-                            double num13 = 0.0;
-                            double num14 = unchecked(unchecked((double)num9 - num2) / num4 + xCenter);
-                            // The row offset is divided by num5, the height scale, so the vertical
+                            double zReal = 0.0;
+                            double zImaginary = 0.0;
+                            double cReal = unchecked(unchecked((double)column - centreColumn) / xScale + xCenter);
+                            // The row offset is divided by yScale, the height scale, so the vertical
                             // span is also 2 / zoom. The character cell's shape, not this
                             // arithmetic, keeps the aspect looking even.
-                            double num15 = Conversions.ToDouble(Operators.AddObject(unchecked(unchecked((double)i - num3) / num5), yCenter));
+                            double cImaginary = Conversions.ToDouble(Operators.AddObject(unchecked(unchecked((double)row - centreRow) / yScale), yCenter));
                             Module1.iteration = 0;
                             // The orbit escapes once |z|^2 reaches 4, that is |z| >= 2. Points
                             // that never escape stop at maxIterations and are treated as inside
                             // the set.
-                            while (unchecked(num12 * num12 + num13 * num13 < 4.0 & Module1.iteration < Module1.maxIterations))
+                            while (unchecked(zReal * zReal + zImaginary * zImaginary < 4.0 & Module1.iteration < Module1.maxIterations))
                             {
                                 // The new real part is held in a temporary because the imaginary
                                 // update on the next line needs the old real part.
-                                double num16 = unchecked(num12 * num12 - num13 * num13 + num14);
-                                num13 = unchecked(2.0 * num12 * num13 + num15);
-                                num12 = num16;
+                                double nextReal = unchecked(zReal * zReal - zImaginary * zImaginary + cReal);
+                                zImaginary = unchecked(2.0 * zReal * zImaginary + cImaginary);
+                                zReal = nextReal;
                                 Module1.iteration++;
                             }
                             // core2 must run right after the iteration loop, since it reads the
                             // iteration count of this cell and then advances ColourX.
                             Module1.core2();
-                            num10 = num9 + 1;
-                            num9 = num10;
+                            next = column + 1;
+                            column = next;
                         }
                         Console.WriteLine();
                         // Each row ends by moving the colour-map row down and the column back to
                         // 0, keeping ColourMap aligned with screen cells.
                         Module1.ColourY = Operators.AddObject(Module1.ColourY, 1);
                         Module1.ColourX = 0;
-                        num10 = i + 1;
-                        i = num10;
+                        next = row + 1;
+                        row = next;
                     }
                     Console.ForegroundColor = ConsoleColor.White;
                     Console.WriteLine(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject("Re: " + Conversions.ToString(Module1.xCenter) + " Im: ", Operators.MultiplyObject(Module1.yCenter, -1)), " Zoom: "), Module1.zoom));
@@ -228,7 +228,7 @@ namespace Madelbrot
                     // next pass prompts again.
                     if (Operators.CompareString(Conversions.ToString(consoleKeyInfo.KeyChar), "z", false) == 0)
                     {
-                        zooming(num, height);
+                        zooming(width, height);
                     }
                     else
                     {
@@ -330,67 +330,67 @@ namespace Madelbrot
         /// </summary>
         public static void zooming(int width, int height)
         {
-            char c = '\0';
+            char key = '\0';
             checked
             {
-                int num = (int)Math.Round(unchecked((double)width / 2.0));
-                int num2 = (int)Math.Round(unchecked((double)height / 2.0));
-                Console.SetCursorPosition(num, num2);
+                int cursorX = (int)Math.Round(unchecked((double)width / 2.0));
+                int cursorY = (int)Math.Round(unchecked((double)height / 2.0));
+                Console.SetCursorPosition(cursorX, cursorY);
                 Console.ForegroundColor = ConsoleColor.Magenta;
                 Console.Write("█");
-                while (Operators.CompareString(Conversions.ToString(c), "z", false) != 0 & Operators.CompareString(Conversions.ToString(c), " ", false) != 0)
+                while (Operators.CompareString(Conversions.ToString(key), "z", false) != 0 & Operators.CompareString(Conversions.ToString(key), " ", false) != 0)
                 {
                     bool intercept = true;
-                    c = Console.ReadKey(intercept).KeyChar;
-                    if (Operators.CompareString(Conversions.ToString(c), "w", false) == 0)
+                    key = Console.ReadKey(intercept).KeyChar;
+                    if (Operators.CompareString(Conversions.ToString(key), "w", false) == 0)
                     {
                         // The cell under the cursor is repainted in its recorded colour before the
                         // cursor moves, so no magenta trail is left behind.
-                        Console.SetCursorPosition(num, num2);
-                        ColourChart(num, num2);
+                        Console.SetCursorPosition(cursorX, cursorY);
+                        ColourChart(cursorX, cursorY);
                         Console.Write("█");
-                        num2 = Math.Max(num2 - 1, 0);
+                        cursorY = Math.Max(cursorY - 1, 0);
                     }
                     else
                     {
-                        if (Operators.CompareString(Conversions.ToString(c), "s", false) == 0)
+                        if (Operators.CompareString(Conversions.ToString(key), "s", false) == 0)
                         {
-                            Console.SetCursorPosition(num, num2);
-                            ColourChart(num, num2);
+                            Console.SetCursorPosition(cursorX, cursorY);
+                            ColourChart(cursorX, cursorY);
                             Console.Write("█");
-                            num2 = Math.Min(num2 + 1, height - 1);
+                            cursorY = Math.Min(cursorY + 1, height - 1);
                         }
                         else
                         {
-                            if (Operators.CompareString(Conversions.ToString(c), "a", false) == 0)
+                            if (Operators.CompareString(Conversions.ToString(key), "a", false) == 0)
                             {
-                                Console.SetCursorPosition(num, num2);
-                                ColourChart(num, num2);
+                                Console.SetCursorPosition(cursorX, cursorY);
+                                ColourChart(cursorX, cursorY);
                                 Console.Write("█");
-                                num = Math.Max(num - 1, 0);
+                                cursorX = Math.Max(cursorX - 1, 0);
                             }
                             else
                             {
-                                if (Operators.CompareString(Conversions.ToString(c), "d", false) == 0)
+                                if (Operators.CompareString(Conversions.ToString(key), "d", false) == 0)
                                 {
-                                    Console.SetCursorPosition(num, num2);
-                                    ColourChart(num, num2);
+                                    Console.SetCursorPosition(cursorX, cursorY);
+                                    ColourChart(cursorX, cursorY);
                                     Console.Write("█");
-                                    num = Math.Min(num + 1, width - 1);
+                                    cursorX = Math.Min(cursorX + 1, width - 1);
                                 }
                                 else
                                 {
-                                    if (Operators.CompareString(Conversions.ToString(c), " ", false) == 0)
+                                    if (Operators.CompareString(Conversions.ToString(key), " ", false) == 0)
                                     {
                                         // This maps the cursor cell back to the plane with the
                                         // same scale used when drawing, since 2 / zoom / width = 1
                                         // / (0.5 * zoom * width). It must use the old zoom, so the
                                         // multiply comes later.
-                                        Module1.xCenter += unchecked(((double)num - (double)width / 2.0) * (2.0 / zoom / (double)width));
+                                        Module1.xCenter += unchecked(((double)cursorX - (double)width / 2.0) * (2.0 / zoom / (double)width));
                                         // The row offset is added directly because yCenter is
                                         // already stored negated, the same way rows grow.
-                                        Module1.yCenter = Operators.AddObject(Module1.yCenter, unchecked(((double)num2 - (double)height / 2.0) * (2.0 / zoom / (double)height)));
-                                        int num3 = 1;
+                                        Module1.yCenter = Operators.AddObject(Module1.yCenter, unchecked(((double)cursorY - (double)height / 2.0) * (2.0 / zoom / (double)height)));
+                                        int multiplier = 1;
                                         Console.ForegroundColor = ConsoleColor.White;
                                         Module1.WritingPos = height + 2;
                                         Console.SetCursorPosition(0, Conversions.ToInteger(Module1.WritingPos));
@@ -398,11 +398,11 @@ namespace Madelbrot
                                         Console.WriteLine(" Please enter zoom multiplier.");
                                         // The multiplier is parsed as an integer, so 2 doubles the
                                         // zoom and a fractional entry throws.
-                                        num3 = Conversions.ToInteger(Console.ReadLine());
+                                        multiplier = Conversions.ToInteger(Console.ReadLine());
                                         Console.WriteLine();
                                         Console.WriteLine(" Please enter number of iterations.");
                                         Module1.maxIterations = Conversions.ToInteger(Console.ReadLine());
-                                        Module1.zoom *= (double)num3;
+                                        Module1.zoom *= (double)multiplier;
                                         zMode = true;
                                     }
                                 }
@@ -411,7 +411,7 @@ namespace Madelbrot
                     }
                     // The cursor is redrawn after every key, including the space that ends the
                     // loop.
-                    Console.SetCursorPosition(num, num2);
+                    Console.SetCursorPosition(cursorX, cursorY);
                     Console.ForegroundColor = ConsoleColor.Magenta;
                     Console.Write("█");
                 }
