@@ -139,8 +139,7 @@ namespace Madelbrot
                     // The colour-map cursor is reset on every redraw, so core2 writes from the
                     // top-left cell again.
                     Module1.ColourY = 0;
-                    ThreadStart start = new ThreadStart(Module1.core2);
-                    new Thread(start);
+                    new Thread(new ThreadStart(Module1.core2));
                     new Thread(new ThreadStart(Module1.Main));
                     Console.SetCursorPosition(0, Conversions.ToInteger(Module1.WritingPos));
                     Console.ForegroundColor = ConsoleColor.White;
@@ -169,22 +168,10 @@ namespace Madelbrot
                     double centreRow = unchecked((double)height / 2.0);
                     double xScale = unchecked(0.5 * zoom * (double)width);
                     double yScale = unchecked(0.5 * zoom * (double)height);
-                    int lastRow = height - 1;
-                    int row = 0;
-                    int columnLimit;
-                    while (row <= lastRow)
+                    for (int row = 0; row <= height - 1; row++)
                     {
-                        int lastColumn = width - 1;
-                        int column = 0;
-                        int next;
-                        while (true)
+                        for (int column = 0; column <= width - 1; column++)
                         {
-                            int columnCopy = column;
-                            columnLimit = lastColumn;
-                            if (columnCopy > columnLimit)
-                            {
-                                break;
-                            }
                             double zReal = 0.0;
                             double zImaginary = 0.0;
                             double cReal = unchecked(unchecked((double)column - centreColumn) / xScale + xCenter);
@@ -208,16 +195,12 @@ namespace Madelbrot
                             // core2 must run right after the iteration loop, since it reads the
                             // iteration count of this cell and then advances ColourX.
                             Module1.core2();
-                            next = column + 1;
-                            column = next;
                         }
                         Console.WriteLine();
                         // Each row ends by moving the colour-map row down and the column back to
                         // 0, keeping ColourMap aligned with screen cells.
                         Module1.ColourY = Operators.AddObject(Module1.ColourY, 1);
                         Module1.ColourX = 0;
-                        next = row + 1;
-                        row = next;
                     }
                     Console.ForegroundColor = ConsoleColor.White;
                     Console.WriteLine(Operators.ConcatenateObject(Operators.ConcatenateObject(Operators.ConcatenateObject("Re: " + Conversions.ToString(Module1.xCenter) + " Im: ", Operators.MultiplyObject(Module1.yCenter, -1)), " Zoom: "), Module1.zoom));
@@ -340,8 +323,7 @@ namespace Madelbrot
                 Console.Write("█");
                 while (Operators.CompareString(Conversions.ToString(key), "z", false) != 0 & Operators.CompareString(Conversions.ToString(key), " ", false) != 0)
                 {
-                    bool intercept = true;
-                    key = Console.ReadKey(intercept).KeyChar;
+                    key = Console.ReadKey(true).KeyChar;
                     if (Operators.CompareString(Conversions.ToString(key), "w", false) == 0)
                     {
                         // The cell under the cursor is repainted in its recorded colour before the
