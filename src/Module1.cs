@@ -164,31 +164,31 @@ namespace Madelbrot
                     // xScale and yScale turn a cell offset from the centre into a plane offset, so
                     // the full width spans 2 / zoom. For example, with zoom 1 and width 474,
                     // xScale = 237, and column 0 maps to -1 + xCenter.
-                    double centreColumn = unchecked((double)width / 2.0);
-                    double centreRow = unchecked((double)height / 2.0);
-                    double xScale = unchecked(0.5 * zoom * (double)width);
-                    double yScale = unchecked(0.5 * zoom * (double)height);
+                    double centreColumn = width / 2.0;
+                    double centreRow = height / 2.0;
+                    double xScale = 0.5 * zoom * width;
+                    double yScale = 0.5 * zoom * height;
                     for (int row = 0; row <= height - 1; row++)
                     {
                         for (int column = 0; column <= width - 1; column++)
                         {
                             double zReal = 0.0;
                             double zImaginary = 0.0;
-                            double cReal = unchecked(unchecked((double)column - centreColumn) / xScale + xCenter);
+                            double cReal = (column - centreColumn) / xScale + xCenter;
                             // The row offset is divided by yScale, the height scale, so the vertical
                             // span is also 2 / zoom. The character cell's shape, not this
                             // arithmetic, keeps the aspect looking even.
-                            double cImaginary = Conversions.ToDouble(Operators.AddObject(unchecked(unchecked((double)row - centreRow) / yScale), yCenter));
+                            double cImaginary = Conversions.ToDouble(Operators.AddObject((row - centreRow) / yScale, yCenter));
                             Module1.iteration = 0;
                             // The orbit escapes once |z|^2 reaches 4, that is |z| >= 2. Points
                             // that never escape stop at maxIterations and are treated as inside
                             // the set.
-                            while (unchecked(zReal * zReal + zImaginary * zImaginary < 4.0 & Module1.iteration < Module1.maxIterations))
+                            while (zReal * zReal + zImaginary * zImaginary < 4.0 & Module1.iteration < Module1.maxIterations)
                             {
                                 // The new real part is held in a temporary because the imaginary
                                 // update on the next line needs the old real part.
-                                double nextReal = unchecked(zReal * zReal - zImaginary * zImaginary + cReal);
-                                zImaginary = unchecked(2.0 * zReal * zImaginary + cImaginary);
+                                double nextReal = zReal * zReal - zImaginary * zImaginary + cReal;
+                                zImaginary = 2.0 * zReal * zImaginary + cImaginary;
                                 zReal = nextReal;
                                 Module1.iteration++;
                             }
@@ -316,8 +316,8 @@ namespace Madelbrot
             char key = '\0';
             checked
             {
-                int cursorX = (int)Math.Round(unchecked((double)width / 2.0));
-                int cursorY = (int)Math.Round(unchecked((double)height / 2.0));
+                int cursorX = (int)Math.Round(width / 2.0);
+                int cursorY = (int)Math.Round(height / 2.0);
                 Console.SetCursorPosition(cursorX, cursorY);
                 Console.ForegroundColor = ConsoleColor.Magenta;
                 Console.Write("█");
@@ -368,10 +368,10 @@ namespace Madelbrot
                                         // same scale used when drawing, since 2 / zoom / width = 1
                                         // / (0.5 * zoom * width). It must use the old zoom, so the
                                         // multiply comes later.
-                                        Module1.xCenter += unchecked(((double)cursorX - (double)width / 2.0) * (2.0 / zoom / (double)width));
+                                        Module1.xCenter += (cursorX - width / 2.0) * (2.0 / zoom / width);
                                         // The row offset is added directly because yCenter is
                                         // already stored negated, the same way rows grow.
-                                        Module1.yCenter = Operators.AddObject(Module1.yCenter, unchecked(((double)cursorY - (double)height / 2.0) * (2.0 / zoom / (double)height)));
+                                        Module1.yCenter = Operators.AddObject(Module1.yCenter, (cursorY - height / 2.0) * (2.0 / zoom / height));
                                         int multiplier = 1;
                                         Console.ForegroundColor = ConsoleColor.White;
                                         Module1.WritingPos = height + 2;
@@ -384,7 +384,7 @@ namespace Madelbrot
                                         Console.WriteLine();
                                         Console.WriteLine(" Please enter number of iterations.");
                                         Module1.maxIterations = Conversions.ToInteger(Console.ReadLine());
-                                        Module1.zoom *= (double)multiplier;
+                                        Module1.zoom *= multiplier;
                                         zMode = true;
                                     }
                                 }
